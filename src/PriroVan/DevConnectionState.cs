@@ -1,0 +1,8 @@
+namespace PriroVan
+{
+    public enum DevConnectionState
+    {
+        NotConnected,
+        Connected
+    }
+}
