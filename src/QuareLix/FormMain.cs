@@ -56,7 +56,7 @@ namespace QuareLix
         {
             if (!IsConnected())
                 return;
-            deviceSettingsStr settings = devAccess.String2DevSettings(textBoxSettings.Text);
+            deviceSettingsStr settings = devAccess.String2DevSettings(string.Join("\r\n", textBoxSettings.Lines));
             devAccess.SendCommand(devAccess.GetAllSettingsAsString(settings, false, true));
             devAccess.SendCommand("{ParSave}");
         }
