@@ -185,7 +185,7 @@ namespace PriroVan
             
 
             //int values
-            str += BuildSingleSettingStrInt("pCode", (int)settings.pairingCode, endChar);
+            str += BuildSingleSettingStrUInt("pCode", settings.pairingCode, endChar);
             str += BuildSingleSettingStrInt("noOfCPPMChnls", (int)settings.noOfCPPMChannels, endChar);
             str += BuildSingleSettingStrInt("serModeChnl", (int)settings.serModeChnl, endChar);
             str += BuildSingleSettingStrInt("pwrSelChnl", (int)settings.powerSelChannel, endChar);
@@ -274,7 +274,7 @@ namespace PriroVan
                 {
                     string[] lineSplit = setStr.Split(' ');
                     
-                    if (lineSplit[1] == varName)
+                    if (lineSplit.Length > 1 && lineSplit[1] == varName)
                     {
                         result = "";
                         for (int i = 2; i < lineSplit.Count(); i ++)
@@ -305,10 +305,10 @@ namespace PriroVan
                 {
                     string[] lineSplit = setStr.Split(' ');
                    
-                    if (lineSplit[1] == varName)
+                    if (lineSplit.Length > 1 && lineSplit[1] == varName)
                     {
                         result = 0;
-                        if (lineSplit[1] == varName) result =  uint.Parse(lineSplit[2]);
+                        if (lineSplit.Length > 2) uint.TryParse(lineSplit[2], out result);
                     }
                 }
             }
@@ -385,7 +385,7 @@ namespace PriroVan
                             Thread.Sleep(2000);
                             string portName = usedPortName;
                             Disconnect();
-                            Connect(portName);
+                            if (!Connect(portName)) return false;
                         }
                     }
 

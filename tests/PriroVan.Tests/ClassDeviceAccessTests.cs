@@ -27,11 +27,21 @@ namespace PriroVan.Tests
         }
 
         [Fact]
+        public void String2DevSettingsGivesZeroForCutOffOrGarbledPieces()
+        {
+            deviceSettingsStr s = devAccess.String2DevSettings(
+                "{ParSetInt fr0 433075}{ParSetInt fr1 43x}{ParSetInt fr2}{ParSetInt}{ParSetStr}{ParSetStr v. QLRS}");
+
+            Assert.Equal(new uint[] { 433075, 0, 0, 0, 0, 0, 0, 0 }, s.freq);
+            Assert.Equal("QLRS", s.version);
+        }
+
+        [Fact]
         public void GetAllSettingsAsStringIsReadBackToTheSameValues()
         {
             deviceSettingsStr s = devAccess.String2DevSettings("{ParSetStr f. PPM RSSI}{ParSetInt timeToFS 5}");
             s.version = "QLRS 2.1";
-            s.pairingCode = 2000000000;
+            s.pairingCode = 3000000000;
             s.freq[5] = 869000;
             s.fs[15] = 2000;
             s.trig1[2] = 3;
@@ -41,6 +51,7 @@ namespace PriroVan.Tests
             deviceSettingsStr back = devAccess.String2DevSettings(all);
 
             Assert.Equal(all, devAccess.GetAllSettingsAsString(back, true, true));
+            Assert.Equal(3000000000u, back.pairingCode);
             Assert.Equal("PPM RSSI", back.features);
             Assert.Equal(2000u, back.fs[15]);
             Assert.Equal(5u, back.timeToFS);
