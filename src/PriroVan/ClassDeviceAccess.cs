@@ -80,7 +80,7 @@ namespace PriroVan
 
             ret.version = GetStringFromSettings(sarr, "v.");
             ret.features = GetStringFromSettings(sarr, "f.");
-            ret.pairingCode = (UInt32)GetUintFromSettings(sarr, "pCode");
+            ret.pairingCode = GetUintFromSettings(sarr, "pCode");
             ret.noOfCPPMChannels = GetUintFromSettings(sarr, "noOfCPPMChnls");
             ret.powerSelChannel = GetUintFromSettings(sarr, "pwrSelChnl");
             ret.serModeChnl = GetUintFromSettings(sarr, "serModeChnl");
@@ -367,7 +367,7 @@ namespace PriroVan
 
                     string cmd = "%QLRS_CFG%0";
 
-                    byte[] txBuffer = System.Text.Encoding.ASCII.GetBytes(cmd);
+                    byte[] txBuffer = Encoding.ASCII.GetBytes(cmd);
 
                     comPort.ReadTimeout = 2000;
                     comPort.WriteTimeout = 10000;

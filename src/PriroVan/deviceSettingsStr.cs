@@ -1,12 +1,10 @@
-using System;
-
 namespace PriroVan
 {
     public struct deviceSettingsStr
     {
         public string version;
         public string features;
-        public UInt32 pairingCode;
+        public uint pairingCode;
         public uint noOfCPPMChannels;
         public uint powerSelChannel;
         public uint serModeChnl;
